@@ -2064,7 +2064,8 @@ namespace Welririx.Admin.ContentManager {
 		public Result RollbackAllUccItemChanges() 
 		{
 			Result retVal = Result.Success;
-			// This method returns Success without prompting or changing any file.
+			// Same prompt and callback as a tab item group: the callback acts on the selected group's kind.
+			retVal = this.RollbackAllTabPaneChanges();
 			return retVal;
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Web;
 using System.Web.Hosting;
 using Welririx.Admin.ContentManager;
 using Welririx.Core;
@@ -8,6 +9,27 @@ using Welririx.Host;
 
 namespace ContentManager.Tests
 {
+	/// <summary>
+	/// Ids of the tree's nodes in the test data
+	/// </summary>
+	public static class Node
+	{
+		public const string Applet = "Welririx.Admin.ContentManager.ContentManagerApplet";
+		public const string Family = "GROUPING-_-Administration-_-FAMILY-_-Content";
+		public const string AppletNode = Family + "-_-APPLET-_-" + Applet;
+		public const string Home = "PAGE-_-" + Applet + "-_-ContentHome.aspx";
+		public const string Beta = "PAGE-_-" + Applet + "-_-Beta.aspx";
+		public const string Links = "PAGELINKGROUP-_-" + Applet + "-_-ContentHome.aspx";
+		public const string Notes = "PAGELINK-_-" + Applet + "-_-ContentHome.aspx-_-Agency.Links.PageNotes";
+		public const string Audit = "PAGELINK-_-" + Applet + "-_-ContentHome.aspx-_-Agency.Links.Audit";
+		public const string NotesControl = "EXTENSIONCONTROL-_-" + Applet + "-_-ContentHome.aspx-_-Agency.Links.PageNotes";
+		public const string UccGroup = "UCCITEMS-_-" + Applet + "-_-ContentHome.aspx";
+		public const string UccNotes = "UCCITEM-_-" + Applet + "-_-ContentHome.aspx-_-uccNotes-_-Notes.ascx";
+		public const string TabGroup = "TABITEMS-_-" + Applet + "-_-ContentHome.aspx";
+		public const string TabGeneral = "TABITEM-_-" + Applet + "-_-ContentHome.aspx-_-tabMain-_-General";
+		public const string TabExtra = "TABITEM-_-" + Applet + "-_-ContentHome.aspx-_-tabMain-_-Extra";
+	}
+
 	/// <summary>
 	/// A copy of the site (src/ with its bin/) in a folder of its own, whose files a test may change
 	/// before it starts the host in it
@@ -127,6 +149,7 @@ namespace ContentManager.Tests
 		/// </summary>
 		public string AddGroupingsAndFamilies()
 		{
+			HttpContext.Current = new HttpContext(new SimpleWorkerRequest("ContentHome.aspx", string.Empty, TextWriter.Null));
 			Result retVal = ContentLayout.AddGroupingsAndFamilies("MenuTree", "Root", m_Host.Page);
 			string printed = string.Concat(m_Host.Page.Commands.Cast<object>().Select(c => c + Environment.NewLine));
 			m_Host.Page.Commands.Clear();
