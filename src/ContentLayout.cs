@@ -1489,6 +1489,11 @@ namespace Welririx.Admin.ContentManager
 						found = true;
 					}
                 }
+				// An empty GROUPING, FAMILY or SUBFAMILY has no end tag to pop its id.
+				if (reader.IsEmptyElement && (reader.Name == "GROUPING" || reader.Name == "FAMILY" || reader.Name == "SUBFAMILY"))
+				{
+					names.Pop();
+				}
 				// This advances even after a match. The loop ends on the found flag, not on reader
 				// position.
 				reader.Read();
