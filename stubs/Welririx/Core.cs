@@ -5,7 +5,6 @@ using System.Web.Configuration;
 using System.Web.Hosting;
 using System.Xml;
 using Welririx.Business;
-using Welririx.Core.AgencyUtils;
 using Welririx.UI.Web.ContentManager;
 using Welririx.Globalization;
 using Welririx.Localization;

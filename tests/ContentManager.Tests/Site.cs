@@ -39,7 +39,7 @@ namespace ContentManager.Tests
 		/// <summary>
 		/// The folder of the copy
 		/// </summary>
-		public readonly string Root = Path.Combine(Path.GetTempPath(), "cm-test-" + Guid.NewGuid().ToString("N"));
+		public readonly string Root = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sites", Guid.NewGuid().ToString("N"));
 
 		/// <summary>
 		/// Copies the shipped site; with data, replaces its layout, agency and metadata files with
