@@ -2,12 +2,15 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.UI;
 using System.Xml;
 using Welririx.Business;
 using Welririx.Core;
 using Welririx.UI.Web;
+using Welririx.UI.Web.Agency;
+using Welririx.UI.Web.ContentManager;
 using Welririx.UI.Web.Controls;
 using Welririx.UI.Web.Events;
 
@@ -181,7 +184,9 @@ namespace Welririx.UI.Web
 		private Hashtable m_State = new Hashtable();
 
 		/// <summary>
-		/// Creates the applet class the context's moniker names; NoDataFound when there is none
+		/// Creates the applet class the context's moniker names. When the site has no such class, an
+		/// applet the platform knows stands in for it: an APPLETS entry of the layout as a plain
+		/// VisualApplet, an agency LINK's applet as an EnhContainedVisualApplet. NoDataFound otherwise.
 		/// </summary>
 		public static Result GetAppletInstance(out VisualApplet applet, VisualContext context, bool initialize)
 		{
@@ -189,11 +194,34 @@ namespace Welririx.UI.Web
 			Type type = ServerApplication.FindType(context.Moniker);
 			if (type == null || !typeof(VisualApplet).IsAssignableFrom(type))
 			{
+				type = KnownAppletType(context.Moniker);
+			}
+			if (type == null)
+			{
 				return Result.NoDataFound;
 			}
 			applet = (VisualApplet)Activator.CreateInstance(type);
 			applet.m_Context = context;
 			return Result.Success;
+		}
+
+		private static Type KnownAppletType(string moniker)
+		{
+			XmlTextReader reader = null;
+			if (!ServerApplication.ContentConfig.FindAppletNode(moniker, ref reader).IsNoDataFound)
+			{
+				return typeof(VisualApplet);
+			}
+			bool linked = ServerApplication.LoadDocument("AgencyConfig").SelectNodes("/AGENCY/LINK").Cast<XmlElement>().Any(link => ServerApplication.Same(new AgencyPageExtension(link).AppletMoniker, moniker));
+			return linked ? typeof(EnhContainedVisualApplet) : null;
+		}
+
+		/// <summary>
+		/// The applet's moniker, as its class's full name would give it
+		/// </summary>
+		public override string ToString()
+		{
+			return m_Context.Moniker;
 		}
 
 		/// <summary>

@@ -92,12 +92,13 @@ namespace ContentManager.Tests
 			Assert.Contains("]}}) -> ControlCollectionAppletClosed", printed);
 		}
 
-		[Fact]
-		public void AddingAControlCollectionToAPageOfNoAppletClassFails()
+		[Theory]
+		[InlineData("Demo.Orders.OrderApplet-_-ContentHome.aspx", "CallChildApplet Welririx.Core.AgencyUtils.CreateAgencyControlCollectionApplet (ComponentLinkGenerator{ParentMoniker=Agency.Links.Order, ChildMoniker=Welririx.System.Audit, ChildProperty=OrderId, ParentProperty=Id, ClassName=Audit, PageItem=BusObjPageItem{PageName=ContentHome.aspx, PageTitle=Orders, ")]
+		[InlineData("Demo.Orders.OrderSearchApplet-_-Find.aspx", "CmdShowMessageBox Ok [] This page is used as part of a search form.  Search forms cannot have control collections attached.")]
+		[InlineData("Demo.Gone.LostApplet-_-Lost.aspx", "Result: 44123 Unable to create an instance of the specified applet. mon = Demo.Gone.LostApplet")]
+		public void AddingAControlCollectionToAnotherAppletsPageNeedsAnAppletThePlatformKnowsAndNoSearchForm(string page, string printed)
 		{
-			string printed = Open("PAGELINK-_-Demo.Orders.OrderApplet-_-ContentHome.aspx-_-Agency.Links.Audit").Run("AddControlCollection");
-
-			Assert.Contains("Result: 44123 Unable to create an instance of the specified applet. mon = Demo.Orders.OrderApplet", printed);
+			Assert.Contains(printed, Open("PAGELINK-_-" + page + "-_-Agency.Links.Audit").Run("AddControlCollection"));
 		}
 
 		[Fact]

@@ -19,6 +19,7 @@ namespace ContentManager.Tests
 		public const string AppletNode = Family + "-_-APPLET-_-" + Applet;
 		public const string Home = "PAGE-_-" + Applet + "-_-ContentHome.aspx";
 		public const string Beta = "PAGE-_-" + Applet + "-_-Beta.aspx";
+		public const string OrdersHome = "PAGE-_-Demo.Orders.OrderApplet-_-ContentHome.aspx";
 		public const string Links = "PAGELINKGROUP-_-" + Applet + "-_-ContentHome.aspx";
 		public const string Notes = "PAGELINK-_-" + Applet + "-_-ContentHome.aspx-_-Agency.Links.PageNotes";
 		public const string Audit = "PAGELINK-_-" + Applet + "-_-ContentHome.aspx-_-Agency.Links.Audit";

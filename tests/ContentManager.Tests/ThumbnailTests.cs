@@ -1,15 +1,5 @@
 using Xunit;
 
-namespace Agency.Links
-{
-	/// <summary>
-	/// An agency link's applet contained in a page, as another product's would be
-	/// </summary>
-	public class PageNotes : Welririx.UI.Web.Agency.EnhContainedVisualApplet
-	{
-	}
-}
-
 namespace ContentManager.Tests
 {
 	/// <summary>
@@ -118,6 +108,17 @@ namespace ContentManager.Tests
 
 			Assert.Contains("CmdResetNode MenuTree " + Node.Beta + "\nCmdSetTreeNodeIcon MenuTree " + Node.Beta + " icon=page\nCmdAddTreeContextMenuCommands MenuTree " + Node.Beta + " menu: Edit Beta page -> ThumbNailMenu\nCmdAddTreeNode MenuTree " + Node.Beta + " <- PAGELINKGROUP", printed);
 			Assert.Contains("<p>beta page</p>", printed);
+		}
+
+		[Fact]
+		public void ClosingThePageEditorOfAnotherLayoutAppletRefreshesItsPageNode()
+		{
+			Runner host = Open();
+			host.Run("select " + Node.OrdersHome);
+
+			string printed = host.Run("PageEditorClosed ContentHome.aspx Demo.Orders.OrderApplet").Replace("\r", "");
+
+			Assert.Contains("CmdResetNode MenuTree " + Node.OrdersHome + "\nCmdSetTreeNodeIcon MenuTree " + Node.OrdersHome + " icon=page\n", printed);
 		}
 
 		[Theory]
