@@ -1038,13 +1038,13 @@ namespace Welririx.Admin.ContentManager {
 
 				MenuCommandCollection menu = new MenuCommandCollection();
 
-				// The node is reset only after its page info resolves. The reset clears the
-				// existing children and menu so they can be rebuilt below.
+				// The node is reset only after its page info resolves to a page item. The reset
+				// clears the existing children and menu so they can be rebuilt below.
 				retVal = this.GetPageNodeInfo(actionNode, out rootPath, out appletMoniker, out item);
-				if (retVal.IsSuccess)
+				if (retVal.IsSuccess && item != null)
 					retVal = Page.AddCommand(new CmdResetNode(m_TreeName, actionNode));
 
-				if (retVal.IsSuccess) {
+				if (retVal.IsSuccess && item != null) {
 					if (nodeType == ContentNodeType.Page) 
 					{
 						//
@@ -1095,9 +1095,7 @@ namespace Welririx.Admin.ContentManager {
 
 							menu.Add(new MenuCommand(string.Format("Edit {0} user control item", name), "ThumbNailMenu"));
 						
-							// Unlike other paths in this class, only null falls back to the page
-							// root here; an empty UserControlPath is used as it is.
-							string path = (pageItem.UserControlPath == null)
+							string path = (pageItem.UserControlPath == null || pageItem.UserControlPath.Length == 0)
 								? rootPath : pageItem.UserControlPath;
 
 							rootPath = path + pageItem.UserControlName;
@@ -1134,7 +1132,7 @@ namespace Welririx.Admin.ContentManager {
 
 							menu.Add(new MenuCommand(string.Format("Edit {0} tab pane item", name), "ThumbNailMenu"));
 						
-							string path = (pageItem.UserControlPath == null)
+							string path = (pageItem.UserControlPath == null || pageItem.UserControlPath.Length == 0)
 								? rootPath : pageItem.UserControlPath;
 
 							rootPath = path + pageItem.UserControlName;
@@ -1245,9 +1243,7 @@ namespace Welririx.Admin.ContentManager {
 		{
 			Result retVal = Result.Success;
 
-			// The grouping node is deleted and then rebuilt under the page node of the current
-			// selection. The rebuild therefore depends on the tree selection still pointing inside
-			// the same page.
+			// The grouping node is deleted and then rebuilt under the page node it belongs to.
 			retVal = Page.AddCommand(new CmdTreeDeleteNode(m_TreeName, actionNode));
 			if (retVal.IsSuccess)
 			{
@@ -1255,7 +1251,7 @@ namespace Welririx.Admin.ContentManager {
 				string appletMoniker  = null;
 				BusObjPageItem item = null;
 
-				retVal = this.GetPageNodeInfo(out oldRootPath, out appletMoniker, out item);
+				retVal = this.GetPageNodeInfo(actionNode, out oldRootPath, out appletMoniker, out item);
 				if (retVal.IsSuccess && item != null) {
 					retVal = ContentLayout.AddTabPaneGrouping(m_TreeName, item, ContentLayout.CreatePageNodeId(appletMoniker, item.PageName), this.VContext.Page, appletMoniker, oldRootPath, true);
 				}
@@ -1280,7 +1276,7 @@ namespace Welririx.Admin.ContentManager {
 				string appletMoniker  = null;
 				BusObjPageItem item = null;
 
-				retVal = this.GetPageNodeInfo(out oldRootPath, out appletMoniker, out item);
+				retVal = this.GetPageNodeInfo(actionNode, out oldRootPath, out appletMoniker, out item);
 				if (retVal.IsSuccess && item != null) {
 					retVal = ContentLayout.AddUccItemGrouping(m_TreeName, item, ContentLayout.CreatePageNodeId(appletMoniker, item.PageName), this.VContext.Page, appletMoniker, oldRootPath, true);
 				}
@@ -1311,7 +1307,7 @@ namespace Welririx.Admin.ContentManager {
 
 			if (retVal.IsSuccess) 
 			{
-				retVal = this.GetPageNodeInfo(out pageRootPath, out appletMoniker, out item);
+				retVal = this.GetPageNodeInfo(actionNode, out pageRootPath, out appletMoniker, out item);
 			}
 
 			if (retVal.IsSuccess && item != null) 
@@ -1412,10 +1408,9 @@ namespace Welririx.Admin.ContentManager {
 			string welririxPage;
 			BusObjPageItem item;
 
-			// This overload ignores actionNode and reads the page from the current tree selection.
 			// The out arguments are filled in the order root path, moniker, item, whatever the
 			// local names suggest.
-			retVal = this.GetPageNodeInfo(out appletMoniker, out welririxPage, out item);
+			retVal = this.GetPageNodeInfo(actionNode, out appletMoniker, out welririxPage, out item);
 			if (retVal.IsSuccess && item != null) 
 			{
 				foreach (TabContainerPageItem pageItem in (ArrayList)item.TabContainers)
@@ -1462,9 +1457,7 @@ namespace Welririx.Admin.ContentManager {
 			string containerName;
 			string uccName;
 
-			// The container names come from the current tree selection rather than from
-			// actionNode. The two agree only while actionNode is the selected node.
-			retVal = this.GetUserControlContainerInfo(out containerName, out uccName);
+			retVal = this.GetUserControlContainerInfo(actionNode, out containerName, out uccName);
 			if (retVal.IsSuccess) {
 				retVal = this.GetUserContainerItem(actionNode, containerName, uccName, out uccItem);
 			}
@@ -1487,7 +1480,7 @@ namespace Welririx.Admin.ContentManager {
 			string welririxPage;
 			BusObjPageItem item;
 
-			retVal = this.GetPageNodeInfo(out appletMoniker, out welririxPage, out item);
+			retVal = this.GetPageNodeInfo(actionNode, out appletMoniker, out welririxPage, out item);
 			if (retVal.IsSuccess && item != null) {
 				foreach (UserContainerPageItem pageItem in (ArrayList)item.UserContainerItems)
 				{
@@ -1649,7 +1642,7 @@ namespace Welririx.Admin.ContentManager {
 			//	Get node type.  Control/Contained Controls need not follow normal 
 			//	action node navigation.   Process acceptable forms differently.
 			//
-			retVal = this.GetActionNodeType(out nodeType);
+			retVal = this.GetActionNodeType(actionNode, out nodeType);
 
 			string rootPath  = null;
 			string appletMoniker = null;
@@ -1661,7 +1654,7 @@ namespace Welririx.Admin.ContentManager {
 				{
 					// Bulk version changes apply only to a UCC item group. For any other node
 					// type, error 0 is returned and no files are touched.
-					retVal = this.GetPageNodeInfo(out rootPath, out appletMoniker, out item);
+					retVal = this.GetPageNodeInfo(actionNode, out rootPath, out appletMoniker, out item);
 				} 
 				else
 				{
@@ -1760,7 +1753,7 @@ namespace Welririx.Admin.ContentManager {
 			//	Get node type.  Control/Contained Controls need not follow normal 
 			//	action node navigation.   Process acceptable forms differently.
 			//
-			retVal = this.GetActionNodeType(out nodeType);
+			retVal = this.GetActionNodeType(actionNode, out nodeType);
 
 			string rootPath  = null;
 			string appletMoniker = null;
@@ -1770,7 +1763,7 @@ namespace Welririx.Admin.ContentManager {
 			{
 				if (nodeType == ContentNodeType.TabItemGroup) 
 				{
-					retVal = this.GetPageNodeInfo(out rootPath, out appletMoniker, out item);
+					retVal = this.GetPageNodeInfo(actionNode, out rootPath, out appletMoniker, out item);
 				} 
 				else
 				{

@@ -145,13 +145,15 @@ namespace ContentManager.Tests
 			Assert.Contains("CmdResetNode MenuTree " + Node.NotesControl + "\nCmdSetTreeNodeIcon MenuTree " + Node.NotesControl + " icon=page\nCmdAddTreeContextMenuCommands MenuTree " + Node.NotesControl + " menu: Edit PageNotesControl  -> ThumbNailMenu | Delete PageNotesControl  -> DeleteControlCollection\nCmdNoMoreTreeNodes", printed);
 		}
 
-		[Fact]
-		public void ClosingTheEditorWithFewerThanTwoValuesChangesNothing()
+		[Theory]
+		[InlineData("Beta.aspx")]
+		[InlineData("Gone.aspx " + Node.Applet)]
+		public void ClosingTheEditorWithFewerThanTwoValuesOrOnAPageTheAppletNoLongerHasChangesNothing(string values)
 		{
 			Runner host = Open();
 			host.Run("select " + Node.Beta);
 
-			Assert.Equal("Result: Success\n", host.Run("PageEditorClosed Beta.aspx").Replace("\r", ""));
+			Assert.Equal("Result: Success\n", host.Run("PageEditorClosed " + values).Replace("\r", ""));
 		}
 
 		[Theory]

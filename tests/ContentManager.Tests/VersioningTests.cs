@@ -40,6 +40,21 @@ namespace ContentManager.Tests
 			Assert.Contains(" | Rollback to original version -> RollbackToOriginal\nCmd", printed.Replace("\r", ""));
 		}
 
+		[Theory]
+		[InlineData(Node.Beta, "CommitTempChanges", "CommitTempChangesPrompt", "Beta.aspx")]
+		[InlineData(Node.UccNotes, "CommitTempChanges", "CommitTempChangesPrompt", "Controls/Notes.ascx")]
+		[InlineData(Node.TabGeneral, "CommitTempChanges", "CommitTempChangesPrompt", "General.ascx")]
+		[InlineData(Node.UccGroup, "CommitAllUccItemChanges", "CommitAllTempChangesPrompt", "Footer.ascx")]
+		[InlineData(Node.TabGroup, "CommitAllTabPaneChanges", "CommitAllTempChangesPrompt", "Extra.ascx")]
+		public void TheAnswerActsOnTheNodeThePromptOpenedOnWhateverIsSelectedSince(string node, string method, string prompt, string file)
+		{
+			Runner host = Open(node);
+			host.Run(method, "select " + Node.OrdersHome);
+
+			Assert.EndsWith("Result: Success\n", host.Run(prompt + " Yes").Replace("\r", ""));
+			Assert.Equal("edited", m_Site.Read(file));
+		}
+
 		[Fact]
 		public void AnsweringNoChangesNothing()
 		{
