@@ -480,21 +480,18 @@ namespace Welririx.Admin.ContentManager {
 			retVal = this.GetActionNodeType(out nodeType);
 			if (retVal.IsSuccess)
 			{
-				string page;
-				string applet;
+				string moniker;
+				string hPage;
 				string path;
 				BusObjPageItem item;
 
-				// The out values land in the order root path, moniker, item. The local names
-				// "path" and "page" therefore hold the root path and the applet moniker.
-				retVal = this.GetPageNodeInfo(out path, out page, out item);
+				retVal = this.GetPageNodeInfo(out path, out moniker, out item);
 				if (nodeType == ContentNodeType.LinkControl)
 				{
 					AgencyPageExtension extItem;
 
-					// Here "page" receives the host applet moniker from segment 1, and "applet"
-					// the page from segment 2.
-					retVal = this.GetAgencyPageExtension(out page, out applet, out extItem);
+					// The host applet moniker comes from segment 1 and the page from segment 2.
+					retVal = this.GetAgencyPageExtension(out moniker, out hPage, out extItem);
 					if (retVal.IsSuccess)
 					{
 						retVal = ThumbNailClicked(ContentLayout.GetPageExtFileName(extItem),
@@ -511,18 +508,15 @@ namespace Welririx.Admin.ContentManager {
 						retVal = ThumbNailClicked(item.PageName,
 							item.PageTitle,
 							item.PageDescription,
-							page,
+							moniker,
 							treeState.ActionNodeId);
 					}
 					else 
 					{
-						string itemName;
 						string containerName;
+						string itemName;
 
-						// The out order here is container then item, matching itemName to the
-						// container and containerName to the item. The comparisons below are
-						// written to follow that order.
-						retVal = this.GetUserControlContainerInfo(out itemName, out containerName);
+						retVal = this.GetUserControlContainerInfo(out containerName, out itemName);
 						bool foundMatch = false;
 
 						if (retVal.IsSuccess)
@@ -531,13 +525,13 @@ namespace Welririx.Admin.ContentManager {
 							{
 								foreach (UserContainerPageItem pageItem in (ArrayList)item.UserContainerItems)
 								{
-									if (pageItem.UccName.ToUpper() == itemName.ToUpper() && pageItem.UserControlName.ToUpper() == containerName.ToUpper())
+									if (pageItem.UccName.ToUpper() == containerName.ToUpper() && pageItem.UserControlName.ToUpper() == itemName.ToUpper())
 									{
 										foundMatch = true;
 										retVal = ThumbNailClicked(pageItem.UserControlName,
 											pageItem.UserControlName.Substring(0, pageItem.UserControlName.Length - 5),
 											"User control item swapped into the Civic Works page",
-											page,
+											moniker,
 											treeState.ActionNodeId);
 									}
 								}
@@ -546,13 +540,13 @@ namespace Welririx.Admin.ContentManager {
 							{
 								foreach (TabContainerPageItem pageItem in (ArrayList)item.TabContainers)
 								{
-									if (pageItem.TabPaneName.ToUpper() == itemName.ToUpper() && pageItem.TabPageName.ToUpper() == containerName.ToUpper())
+									if (pageItem.TabPaneName.ToUpper() == containerName.ToUpper() && pageItem.TabPageName.ToUpper() == itemName.ToUpper())
 									{
 										foundMatch = true;
 										retVal = ThumbNailClicked(pageItem.UserControlName,
 											pageItem.TabPageName,
-											"Tab page loaded into tab pane " + itemName,
-											page,
+											"Tab page loaded into tab pane " + containerName,
+											moniker,
 											treeState.ActionNodeId);
 									}
 								}
@@ -562,7 +556,7 @@ namespace Welririx.Admin.ContentManager {
 							// matched. A match whose editor call fails returns the failure from
 							// that call.
 							if (retVal.IsSuccess && !foundMatch)
-								retVal = new Welririx.Core.Result(0, ResultSeverity.Error, "Unable to locate the sub document item for container " + itemName + " and item " + containerName);
+								retVal = new Welririx.Core.Result(0, ResultSeverity.Error, "Unable to locate the sub document item for container " + containerName + " and item " + itemName);
 						}
 					}
 				}
@@ -724,22 +718,22 @@ namespace Welririx.Admin.ContentManager {
 				{
 					if (vApplet is EnhContainedVisualApplet)
 					{
-						// For contained applets, vals[4] is the common name and vals[5] the applet
-						// name, so at least six values are required before the link control id is
+						// For contained applets, vals[4] is the host applet moniker and vals[5] the
+						// page, so at least six values are required before the link control id is
 						// built.
 						if (vals.Length > 5 && vals[4] != null && vals[5] != null)
 						{
-							string commonName = vals[4].ToString();
-							string appletName = vals[5].ToString();
+							string hApplet = vals[4].ToString();
+							string hPage = vals[5].ToString();
 
-							navigateAction = ContentLayout.CreateLinkControlId(commonName, appletName, appletMoniker);
+							navigateAction = ContentLayout.CreateLinkControlId(hApplet, hPage, appletMoniker);
 						}
 					}
 					else
 					{
 						// A true boolean in vals[3] marks a tab page or user control editor rather
-						// than a page editor. vals[0] is then the container name, vals[5] the item
-						// name and vals[6] the page title.
+						// than a page editor. vals[0] is then the control name, vals[5] the page
+						// name and vals[6] the container name.
 						if (vals.Length >= 4 && vals[3] is bool && (bool)vals[3] == true) {
 							//
 							//	Tab Page Editor/User Control Editor
@@ -747,20 +741,20 @@ namespace Welririx.Admin.ContentManager {
 						
 							if (vals[5] != null && vals[6] != null) 
 							{
-								string containerName = vals[0].ToString();
+								string controlName = vals[0].ToString();
 								TabContainerPageItem item;
 
-								string itemName = vals[5].ToString();
-								string pageTitle = vals[6].ToString();
+								string pageName = vals[5].ToString();
+								string containerName = vals[6].ToString();
 
 								// navigateAction starts as the page node id. If neither a tab item
 								// nor a user control item matches, the refresh falls back to that
 								// page node.
-								navigateAction = ContentLayout.CreatePageNodeId(appletMoniker, itemName);
+								navigateAction = ContentLayout.CreatePageNodeId(appletMoniker, pageName);
 								// The container is first tried as a tab pane, matching by user
 								// control name because checkTabPage is false. Only when no tab
 								// item matches is it tried as a user control container.
-								retVal = this.GetTabContainerItem(navigateAction, false, pageTitle, containerName, out item);
+								retVal = this.GetTabContainerItem(navigateAction, false, containerName, controlName, out item);
 								if (retVal.IsSuccess) {
 
 									if (item != null) {
@@ -768,14 +762,14 @@ namespace Welririx.Admin.ContentManager {
 										//
 										//	Called for tab pane..
 										//
-										navigateAction = ContentLayout.CreateTabItemId(appletMoniker, itemName, item.TabPaneName, item.TabPageName);
+										navigateAction = ContentLayout.CreateTabItemId(appletMoniker, pageName, item.TabPaneName, item.TabPageName);
 
 									} else {
 										UserContainerPageItem uccItem;
 
-										retVal = this.GetUserContainerItem(navigateAction, pageTitle, containerName, out uccItem);
+										retVal = this.GetUserContainerItem(navigateAction, containerName, controlName, out uccItem);
 										if (retVal.IsSuccess && uccItem != null) {
-											navigateAction = ContentLayout.CreateUccItemId(appletMoniker, itemName, uccItem.UccName, uccItem.UserControlName);
+											navigateAction = ContentLayout.CreateUccItemId(appletMoniker, pageName, uccItem.UccName, uccItem.UserControlName);
 										}
 									}
 								}
@@ -921,8 +915,8 @@ namespace Welririx.Admin.ContentManager {
 				// AppletName, both compared without regard to case. For example, "A.B.C" gives the
 				// namespace "A.B". A moniker with no dot makes LastIndexOf return -1, and
 				// Substring then throws.
-				string ext = extMoniker.Substring(0, extMoniker.LastIndexOf("."));
-				string moniker = Welririx.Core.Business.Moniker.GetCompName(extMoniker);
+				string appletNamespace = extMoniker.Substring(0, extMoniker.LastIndexOf("."));
+				string appletName = Welririx.Core.Business.Moniker.GetCompName(extMoniker);
 
 				// Extensions are looked up by the family and component of the host applet in
 				// segment 1 and the page in segment 2, not by the extension moniker itself.
@@ -937,7 +931,7 @@ namespace Welririx.Admin.ContentManager {
 					{
 						foreach (AgencyPageExtension pageItem in list)
 						{
-							if (pageItem.AppletName.ToUpper() == moniker.ToUpper() && ext.ToUpper() == pageItem.AppletNamespace.ToUpper())
+							if (pageItem.AppletName.ToUpper() == appletName.ToUpper() && appletNamespace.ToUpper() == pageItem.AppletNamespace.ToUpper())
 							{
 								retVal = Result.Success;
 								pageExt = pageItem;
@@ -1404,13 +1398,11 @@ namespace Welririx.Admin.ContentManager {
 			//
 			//	Get Applet and page Moniker
 			//
+			string rootPath;
 			string appletMoniker;
-			string welririxPage;
 			BusObjPageItem item;
 
-			// The out arguments are filled in the order root path, moniker, item, whatever the
-			// local names suggest.
-			retVal = this.GetPageNodeInfo(actionNode, out appletMoniker, out welririxPage, out item);
+			retVal = this.GetPageNodeInfo(actionNode, out rootPath, out appletMoniker, out item);
 			if (retVal.IsSuccess && item != null) 
 			{
 				foreach (TabContainerPageItem pageItem in (ArrayList)item.TabContainers)
@@ -1476,11 +1468,11 @@ namespace Welririx.Admin.ContentManager {
 			Result retVal = Result.Success;
 			uccItem = null;
 
+			string rootPath;
 			string appletMoniker;
-			string welririxPage;
 			BusObjPageItem item;
 
-			retVal = this.GetPageNodeInfo(actionNode, out appletMoniker, out welririxPage, out item);
+			retVal = this.GetPageNodeInfo(actionNode, out rootPath, out appletMoniker, out item);
 			if (retVal.IsSuccess && item != null) {
 				foreach (UserContainerPageItem pageItem in (ArrayList)item.UserContainerItems)
 				{
@@ -1920,12 +1912,12 @@ namespace Welririx.Admin.ContentManager {
 			//
 			//	Add menu commands for link navigation
 			//
-			string rootPath = coll[1];
+			string hApplet = coll[1];
 			string hPage = coll[2];
 
 			// The parent link node id is rebuilt from segments 1 and 2 and the file name, so its
 			// context menu can be replaced once the link no longer has a collection.
-			string linkNode = ContentLayout.CreateLinkNodeId(rootPath, hPage, fileName);
+			string linkNode = ContentLayout.CreateLinkNodeId(hApplet, hPage, fileName);
 			MenuCommandCollection menu = new MenuCommandCollection();
 
 			menu.Add(new MenuCommand(string.Format("Add control collection to page link {0} ", pageName), "AddControlCollection"));
@@ -2699,9 +2691,9 @@ namespace Welririx.Admin.ContentManager {
 				//	Get Htm Path for the applet to determine if the control collection is going to save
 				//	to the original file path
 				//
-				string page;
+				string rootPath;
 				BusObjPageCollection col;
-				retVal = PageFinder.ReturnPagesForMoniker(this.VContext.Page, hApplet, out page, out col);
+				retVal = PageFinder.ReturnPagesForMoniker(this.VContext.Page, hApplet, out rootPath, out col);
 
 				if (retVal.IsSuccess && col != null) 
 				{
