@@ -1272,7 +1272,7 @@ namespace Welririx.Admin.ContentManager
 					if (item is BusObjPageItem)
 					{
 						BusObjPageItem pageItem = item as BusObjPageItem;
-						string pageName = (string)pageItem.PageName;
+						string pageName = pageItem.PageName;
 						// Duplicates are detected by uppercased page name, so "Home.aspx" and
 						// "HOME.ASPX" count as one page.
 						if (!existingPages.Contains(pageName.ToUpper()))
@@ -1287,7 +1287,7 @@ namespace Welririx.Admin.ContentManager
 								// checks still use the real page name.
 								pageName = pageItem.PageTitle;
 							}
-							TreeNodeWeb tempNode = new TreeNodeWeb (CreatePageNodeId(moniker, (string)pageItem.PageName), pageName);
+							TreeNodeWeb tempNode = new TreeNodeWeb (CreatePageNodeId(moniker, pageItem.PageName), pageName);
 							bool hasTempFile = HasTempFile(pageItem, strPath);
 							bool hasChanges =  HasOriginalFile(pageItem, strPath);
 							// Icon precedence: a pending ".temp" file shows "pagetemp". Otherwise

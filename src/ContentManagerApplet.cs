@@ -1,8 +1,6 @@
 namespace Welririx.Admin.ContentManager {
     using System;
-    using System.Collections;
     using System.Collections.Specialized;
-    using System.Web.UI;
 
     using Business;
     using Core;
@@ -365,7 +363,7 @@ namespace Welririx.Admin.ContentManager {
 
 									retVal = this.GetUserControlContainerInfo(out containerName, out itemName);
 									if (retVal.IsSuccess) {
-										foreach (UserContainerPageItem pageItem in (ArrayList)item.UserContainerItems)
+										foreach (UserContainerPageItem pageItem in item.UserContainerItems)
 										{
 											// The container and item names are matched against the
 											// item's UCC name and control name without regard to
@@ -394,7 +392,7 @@ namespace Welririx.Admin.ContentManager {
 
 									retVal = this.GetUserControlContainerInfo(out containerName, out itemName);
 									if (retVal.IsSuccess) {
-										foreach (TabContainerPageItem pageItem in (ArrayList)item.TabContainers)
+										foreach (TabContainerPageItem pageItem in item.TabContainers)
 										{
 											if (pageItem.TabPageName.ToUpper() == itemName.ToUpper() && pageItem.TabPaneName.ToUpper() == containerName.ToUpper())
 											{
@@ -421,12 +419,12 @@ namespace Welririx.Admin.ContentManager {
 								//
 								GroupBox editorPane = this.FindControl<GroupBox>("EditorPane");
 								NavBarHolder navBar = this.FindControl<NavBarHolder>("NavBarProxy");
-								PageManager manager = new PageManager(((Control)swapCommand).Page, true);
+								PageManager manager = new PageManager(swapCommand.Page, true);
 
 								// The file path is the stored root path plus the page name, mapped
 								// to disk. Assert throws on failure, which lands in the catch and
 								// returns 44027.
-								manager.LoadAS_X(editorPane, navBar, ((Control)swapCommand).Page.Server.MapPath(CurrentThumbnail.rootPath + CurrentThumbnail.pageName)).Assert();
+								manager.LoadAS_X(editorPane, navBar, swapCommand.Page.Server.MapPath(CurrentThumbnail.rootPath + CurrentThumbnail.pageName)).Assert();
 
 								retVal += this.RenderThumbnailTitle(item);
 								// The script switches the editor pane into thumbnail mode once the
@@ -523,7 +521,7 @@ namespace Welririx.Admin.ContentManager {
 						{
 							if (nodeType == ContentNodeType.UccItem) 
 							{
-								foreach (UserContainerPageItem pageItem in (ArrayList)item.UserContainerItems)
+								foreach (UserContainerPageItem pageItem in item.UserContainerItems)
 								{
 									if (pageItem.UccName.ToUpper() == containerName.ToUpper() && pageItem.UserControlName.ToUpper() == itemName.ToUpper())
 									{
@@ -538,7 +536,7 @@ namespace Welririx.Admin.ContentManager {
 							} 
 							else 
 							{
-								foreach (TabContainerPageItem pageItem in (ArrayList)item.TabContainers)
+								foreach (TabContainerPageItem pageItem in item.TabContainers)
 								{
 									if (pageItem.TabPaneName.ToUpper() == containerName.ToUpper() && pageItem.TabPageName.ToUpper() == itemName.ToUpper())
 									{
@@ -1405,7 +1403,7 @@ namespace Welririx.Admin.ContentManager {
 			retVal = this.GetPageNodeInfo(actionNode, out rootPath, out appletMoniker, out item);
 			if (retVal.IsSuccess && item != null) 
 			{
-				foreach (TabContainerPageItem pageItem in (ArrayList)item.TabContainers)
+				foreach (TabContainerPageItem pageItem in item.TabContainers)
 				{
 					// A null TabPaneName is skipped before the names are compared, so a null pane
 					// name cannot cause a mismatch or a throw. containerName and contName must not
@@ -1474,7 +1472,7 @@ namespace Welririx.Admin.ContentManager {
 
 			retVal = this.GetPageNodeInfo(actionNode, out rootPath, out appletMoniker, out item);
 			if (retVal.IsSuccess && item != null) {
-				foreach (UserContainerPageItem pageItem in (ArrayList)item.UserContainerItems)
+				foreach (UserContainerPageItem pageItem in item.UserContainerItems)
 				{
 					// Null names are skipped, matching is not case-sensitive, and the first hit
 					// wins. No match leaves uccItem null with a Success result.
@@ -1667,7 +1665,7 @@ namespace Welririx.Admin.ContentManager {
 				//
 				//	Temp has precedence before original when temp found
 				//
-				foreach (UserContainerPageItem uccItem in (ArrayList)item.UserContainerItems)
+				foreach (UserContainerPageItem uccItem in item.UserContainerItems)
 				{
 					// Each file path is the page root path plus the control name, unless the item
 					// has its own non-empty UserControlPath.
@@ -1776,7 +1774,7 @@ namespace Welririx.Admin.ContentManager {
 				//
 				//	Temp has precedence before original when temp found
 				//
-				foreach (TabContainerPageItem tabItem in (ArrayList)item.TabContainers)
+				foreach (TabContainerPageItem tabItem in item.TabContainers)
 				{
 					// The same path rule applies as for UCC items: an item's own non-empty
 					// UserControlPath replaces the page root path.
@@ -2700,7 +2698,7 @@ namespace Welririx.Admin.ContentManager {
 					// Page names are matched here without regard to case, unlike
 					// GetPageItemAndPath. If no page matches, generator.PageItem is left unset and
 					// the generator is still launched.
-					foreach (BusObjPageItem item in (ArrayList)col)
+					foreach (BusObjPageItem item in col)
 					{
 						if (item.PageName.ToUpper() == hPage.ToUpper())
 						{
