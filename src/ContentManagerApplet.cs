@@ -1573,8 +1573,7 @@ namespace Welririx.Admin.ContentManager {
 			Result retVal = Result.Success;
 			nodeType = ContentNodeType.Applet;
 
-			StringCollection coll = null;
-			coll = ContentLayout.GetNodeInformation(actionNode);
+			StringCollection coll = ContentLayout.GetNodeInformation(actionNode);
 			// An empty segment list or an empty first segment is rejected here. Every later branch
 			// reads coll[0], so this guard keeps the ToUpper comparisons from running on a missing
 			// or empty kind marker.
